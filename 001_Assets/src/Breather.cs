@@ -32,7 +32,7 @@ public class Breather : MonoBehaviour
 
     IEnumerator DelayedStart()
     {
-        yield return new WaitForSecondsRealTime(StartDelay);
+        yield return new WaitForSecondsRealtime(StartDelay);
         Breath();
     }
 

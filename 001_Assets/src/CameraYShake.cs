@@ -1,4 +1,3 @@
-using Assets.Core.GameCore.Scripts;
 using Assets.Game.Scripts.Gameplay;
 using Assets.Game.Scripts.Logic;
 using UnityEngine;

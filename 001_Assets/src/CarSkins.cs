@@ -1,4 +1,3 @@
-using HyperEngine;
 using JellyTools;
 using UnityEngine;
 using UnityEngine.EventSystems;

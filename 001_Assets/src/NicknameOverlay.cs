@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using Assets.Scripts.UI;
-using SollaVik;
 using JellyTools;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using System;
 using Assets.Scripts.UI;
-using SollaVik;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,6 @@ using System.Collections;
 using AWSSDK.Examples;
 using JellyTools.Appsflyer;
 using UnityEngine;
-using UnityEngine.Networking;
 
 public class AnalyticsEventSender : MonoSingleton<AnalyticsEventSender>
 {
@@ -102,7 +101,7 @@ public class AnalyticsEventSender : MonoSingleton<AnalyticsEventSender>
     IEnumerator WaitTestForQuitAfterAd()
     {
         float waitTime = 45;
-        yield return new WaitForSecondsRealTime(waitTime);
+        yield return new WaitForSecondsRealtime(waitTime);
 
         if (_pausedForAd)
         {

@@ -97,6 +97,7 @@ public static class NotificationManager
 
 	private static void OnNotificationClicked(ReceivedNotification receivedNotification)
 	{
+		AnalyticsManager.SendNotificationClickedEvent(receivedNotification.id, receivedNotification.text);
 	}
 
 	private static bool IsActive => Application.platform == RuntimePlatform.Android ||

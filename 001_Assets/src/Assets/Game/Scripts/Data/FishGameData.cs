@@ -1,8 +1,4 @@
-using Assets.Core.GameCore.Scripts.Data;
 using Assets.Game.Scripts.Logic;
-using SelreLin.Utilities.TimeUtilities;
-using GameAnalyticsSDK;
-using HyperEngine;
 
 namespace Assets.Game.Scripts.Data
 {

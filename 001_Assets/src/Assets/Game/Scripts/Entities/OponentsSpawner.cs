@@ -1,7 +1,6 @@
 using Assets.Game.Scripts.Gameplay;
 using Assets.Game.Scripts.Logic;
 using Assets.Scripts.UI;
-using HyperEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -38,10 +37,12 @@ namespace Assets.Game.Scripts.Entities
 
         protected override void InternalInit()
         {
+            Oponent.Died += OnOponentDied;
         }
 
         protected override void InternalOnDestroy()
         {
+            Oponent.Died -= OnOponentDied;
             LevelChanged = null;
             LevelCompleted = null;
             LevelProgression = null;
@@ -53,9 +54,11 @@ namespace Assets.Game.Scripts.Entities
             StartNewLevel();
         }
 
-        void OnOponentDied(string killerTag, string opponentName)
+        void OnOponentDied(string killerTag, string killerName, string opponentName)
         {
-            
+            _oponentsKilled++;
+            if (_oponentsKilled == _currentLevelData.RequiredEliminations)
+                StartCoroutine(DelayedTestForLevelUp());
         }
 
         public void LevelUp()
@@ -121,7 +124,7 @@ namespace Assets.Game.Scripts.Entities
             float delaytime = 1;
             if (_currentLevel == GameManager.SavedLevel)
                 delaytime = 0;
-            yield return new WaitForSecondsRealTime(delaytime);
+            yield return new WaitForSecondsRealtime(delaytime);
             GenerateLevel();
             StartCoroutine(ActivateCompetitors());
             LevelChanged.SafeInvoke(_currentLevel, _currentLevelData.RequiredEliminations);
@@ -131,6 +134,7 @@ namespace Assets.Game.Scripts.Entities
         {
             yield return new WaitForSecondsRealtime(0.6f);
 
+            _countdownText.gameObject.SetActive(true);
             Countdown.SafeInvoke();
             _countdownText.text = "3";
             GenericAnimations.ScaleBump(_countdownText.gameObject,1.2f,0.4f);

@@ -1,5 +1,4 @@
 using System;
-using Assets.Core.GameCore.Scripts.ResourceManagement;
 using Assets.Game.Scripts.Gameplay;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using Assets.Scripts.UI;
-using HyperEngine;
 using UnityEngine;
 
 namespace Assets.Game.Scripts.Gameplay
