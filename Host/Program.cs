@@ -99,10 +99,14 @@ namespace Host
             return true;
         }
 
+        /// <summary>
+        /// The first active object named name, or whose path ends with it ("MassBar/Buy").
+        /// </summary>
         private static GameObject Find(string name) =>
             EngineHost.Roots.SelectMany(root => root.GetComponentsInChildren<Transform>())
-                .Select(t => t.gameObject)
-                .FirstOrDefault(go => go.name == name);
+                .FirstOrDefault(t => ("/" + Path(t)).EndsWith("/" + name))?.gameObject;
+
+        private static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 
         /// <summary>
         /// What a screen would show: each active object under its parent, with its position and

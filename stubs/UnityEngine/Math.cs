@@ -16,8 +16,6 @@ namespace UnityEngine
         }
 
         public static Vector2 zero => new Vector2(0, 0);
-
-        public override string ToString() => $"({x:F2}, {y:F2})";
     }
 
     public struct Vector4
@@ -228,18 +226,6 @@ namespace UnityEngine
             return v + t * q.w + Vector3.Cross(u, t);
         }
 
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                Vector3 f = this * Vector3.forward;
-                float yaw = (float) Math.Atan2(f.x, f.z) * Mathf.Rad2Deg;
-                float pitch = (float) Math.Asin(Mathf.Clamp(-f.y, -1, 1)) * Mathf.Rad2Deg;
-                return new Vector3((pitch + 360) % 360, (yaw + 360) % 360, 0);
-            }
-        }
-
-        public override string ToString() => $"({x:F2}, {y:F2}, {z:F2}, {w:F2})";
     }
 
     public static class Mathf
@@ -247,12 +233,9 @@ namespace UnityEngine
         public const float PI = (float) Math.PI;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
-        public const float Epsilon = float.Epsilon;
 
         public static float Sin(float f) => (float) Math.Sin(f);
         public static float Cos(float f) => (float) Math.Cos(f);
-        public static float Sqrt(float f) => (float) Math.Sqrt(f);
-        public static float Abs(float f) => Math.Abs(f);
         public static float Pow(float f, float p) => (float) Math.Pow(f, p);
         public static float Min(float a, float b) => Math.Min(a, b);
         public static int Min(int a, int b) => Math.Min(a, b);
@@ -286,10 +269,7 @@ namespace UnityEngine
         }
 
         public static Color white => new Color(1, 1, 1);
-        public static Color black => new Color(0, 0, 0);
         public static Color red => new Color(1, 0, 0);
-        public static Color green => new Color(0, 1, 0);
-        public static Color blue => new Color(0, 0, 1);
         public static Color yellow => new Color(1, 0.92f, 0.016f);
         public static Color gray => new Color(0.5f, 0.5f, 0.5f);
         public static Color clear => new Color(0, 0, 0, 0);

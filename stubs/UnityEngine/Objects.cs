@@ -268,8 +268,6 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 
-        public void StopAllCoroutines() => Engine.StopCoroutines(this);
-
         public static void print(object message) => Debug.Log(message);
     }
 

@@ -13,7 +13,6 @@ namespace UnityEngine.Events
         private UnityAction _listeners;
 
         public void AddListener(UnityAction call) => _listeners += call;
-        public void RemoveListener(UnityAction call) => _listeners -= call;
         public void Invoke() => _listeners?.Invoke();
     }
 }
