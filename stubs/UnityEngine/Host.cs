@@ -155,7 +155,7 @@ namespace UnityEngine
         {
             foreach (IPointerDownHandler handler in target.GetComponents<IPointerDownHandler>())
             {
-                handler.OnPointerDown(new PointerEventData());
+                Deliver(() => handler.OnPointerDown(new PointerEventData()));
             }
         }
 
@@ -163,7 +163,7 @@ namespace UnityEngine
         {
             foreach (IPointerUpHandler handler in target.GetComponents<IPointerUpHandler>())
             {
-                handler.OnPointerUp(new PointerEventData());
+                Deliver(() => handler.OnPointerUp(new PointerEventData()));
             }
         }
 
@@ -178,8 +178,23 @@ namespace UnityEngine
                 return false;
             }
 
-            button.onClick.Invoke();
+            Deliver(button.onClick.Invoke);
             return true;
+        }
+
+        /// <summary>
+        /// As Unity's event system, an exception in a handler is logged and play goes on.
+        /// </summary>
+        private static void Deliver(Action handler)
+        {
+            try
+            {
+                handler();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
         }
 
         public static void Pause(bool paused) => Engine.SendToAll("OnApplicationPause", paused);
