@@ -47,6 +47,11 @@ namespace Host
         {
             string[] words = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             string argument = words.Length > 1 ? words[1] : "";
+            if (words.FirstOrDefault() is "press" or "release" or "click" or "name")
+            {
+                EngineHost.RunStarts();
+            }
+
             switch (words.FirstOrDefault())
             {
                 case "wait" when float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds):

@@ -61,6 +61,20 @@ public class MatchTests : GameTest
     }
 
     [Fact]
+    public void InputBeforeTheFirstFrameReachesTheSceneAfterItsStart()
+    {
+        Launch();
+        RegisterScene(SceneConsts.Game, Scenes.Game);
+        LoadScene(SceneConsts.Game);
+        Run("name Ana");
+        Run("press");
+        Vector3 from = Player.instance.transform.position;
+        Run(4);
+        Assert.Equal("Ana", PlayerTag.text);
+        Assert.True(Vector3.Distance(from, Player.instance.transform.position) > 5);
+    }
+
+    [Fact]
     public void BotsRestAttackACarInTheirConeTurnBackNearTheEdgeAndBumpersThrowCarsBack()
     {
         StartGame();

@@ -220,7 +220,7 @@ namespace UnityEngine
             FinishFrame();
         }
 
-        private static void RunStarts()
+        internal static void RunStarts()
         {
             foreach (Behaviour behaviour in LiveBehaviours())
             {

@@ -151,6 +151,11 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// Runs each pending Start, as Unity does before input reaches a scene.
+        /// </summary>
+        public static void RunStarts() => Engine.RunStarts();
+
         public static void Press(GameObject target)
         {
             foreach (IPointerDownHandler handler in target.GetComponents<IPointerDownHandler>())
