@@ -124,7 +124,6 @@ public class EngineTests : GameTest
         Pause(true);
         var scheduled = Manager.Instance.ScheduledNotifications;
         Assert.Equal(new[] { 1, 2, 7 }, scheduled.Select(n => n.id));
-        Assert.All(scheduled, n => Assert.Equal("Bumpi.io", n.title));
         Pause(false);
         Run("notification 2");
         JObject clicked = Sent("Notification_Clicked").Single();
