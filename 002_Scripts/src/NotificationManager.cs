@@ -89,7 +89,6 @@ public static class NotificationManager
 		OnInitialized = null;
 	}
 
-	[RuntimeInitializeOnLoadMethod]
 	public static void Initialize()
 	{
 	}
