@@ -111,6 +111,16 @@ public class MatchTests : GameTest
         Assert.True(attacked);
         Assert.Equal("Player", turn.LastTouchedCompetitorTag);
 
+        // A target that gets more than 5 units from where the attack began has escaped it.
+        for (int i = 0; i < 600 && !(bool) Field(bot, "_isAttacking"); i++)
+        {
+            Frame(1 / 60f);
+        }
+
+        car.position += Vector3.Cross(car.position - bot.transform.position, Vector3.up).normalized * 6;
+        Frame(1 / 60f);
+        Assert.Equal((false, true), ((bool) Field(bot, "_isAttacking"), (bool) Field(bot, "_isCentering")));
+
         bot.Set("_isCentering", false).transform.position = new Vector3(0, 0, 0.9f * Stage.StageSize);
         bot.transform.rotation = Quaternion.identity;
         turn.RB.velocity = Vector3.zero;
@@ -201,12 +211,17 @@ public class MatchTests : GameTest
     }
 
     [Fact]
-    public void ArenasPastTheLastReuseItWithCycledColourAndFullDifficulty()
+    public void ArenasPastTheLastReuseItWithCycledColourAndFullDifficultyAndLeaveItAsItWas()
     {
         Progress.Arena = 4;
         StartGame();
         Assert.Equal((35f, 4), (Stage.StageSize, Bots.Length));
         Assert.Equal(new Color(0.3f, 0.6f, 1f), Get<Renderer>("NormalStage").material.GetColor("_Color"));
         Assert.All(Bots, b => Assert.InRange((float) Field(b, "_difficulty"), 0.85f, 1.15f));
+
+        Run("click LevelDown");
+        Frame(1 / 60f);
+        Assert.Equal(new Color(1f, 0.5f, 0.3f), Get<Renderer>("NormalStage").material.GetColor("_Color"));
+        Assert.All(Bots, b => Assert.InRange((float) Field(b, "_difficulty"), 0.595f, 0.805f));
     }
 }

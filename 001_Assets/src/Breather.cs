@@ -26,6 +26,7 @@ public class Breather : MonoBehaviour
     private void OnClick()
     {
         PlayerPrefs.SetInt(gameObject.name, 1);
+        StopAllCoroutines();
         LeanTween.cancel(gameObject);
         transform.localScale = baseScale;
     }

@@ -47,6 +47,7 @@ public class UpgradeBar : MonoBehaviour
         }
 
         percentageChange = Mathf.Round(percentageChange * 200) / 2;
+        _percentageText.text = $"+{percentageChange}%";
         _priceText.text = price.ToString("N0");
 
         CheckAffordable();

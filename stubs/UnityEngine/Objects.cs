@@ -268,6 +268,8 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 
+        public void StopAllCoroutines() => Engine.StopCoroutines(this);
+
         public static void print(object message) => Debug.Log(message);
     }
 

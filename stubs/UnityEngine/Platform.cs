@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: the platform services the scripts call (Application, SystemInfo,
-// Network, Debug, PlayerPrefs kept in a JSON file, Resources read from JSON files, and WWW).
+// Network, Debug, PlayerPrefs kept in a JSON file, Resources read from JSON files, JsonUtility
+// and WWW).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -180,7 +181,7 @@ namespace UnityEngine
             return asset;
         }
 
-        private class SerializedFieldsResolver : DefaultContractResolver
+        internal class SerializedFieldsResolver : DefaultContractResolver
         {
             protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
             {
@@ -202,6 +203,19 @@ namespace UnityEngine
                 return properties;
             }
         }
+    }
+
+    /// <summary>
+    /// An object's public and [SerializeField] fields as JSON, by the rules Resources reads an
+    /// asset with.
+    /// </summary>
+    public static class JsonUtility
+    {
+        private static readonly JsonSerializerSettings Fields = new JsonSerializerSettings { ContractResolver = new Resources.SerializedFieldsResolver() };
+
+        public static string ToJson(object obj) => JsonConvert.SerializeObject(obj, Fields);
+
+        public static void FromJsonOverwrite(string json, object objectToOverwrite) => JsonConvert.PopulateObject(json, objectToOverwrite, Fields);
     }
 
     /// <summary>

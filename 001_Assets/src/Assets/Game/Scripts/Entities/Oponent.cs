@@ -230,6 +230,7 @@ namespace Assets.Game.Scripts.Entities
 
                     _isAttacking = true;
                     _isCentering = false;
+                    _destination = _target.position;
                 }
                 else
                 {
@@ -287,7 +288,6 @@ namespace Assets.Game.Scripts.Entities
 
             if (DebugBehavior)
                 print("Attacking");
-            _destination = _target.position;
             SetMovement(true);
 
             bool TargetOpenedDistance = Vector3.Distance(_destination, _target.position) > 5;

@@ -187,7 +187,8 @@ namespace Assets.Game.Scripts.Entities
             }
             else
             {
-                _currentLevelData = _levelsHolder.GetChild(_levelsHolder.childCount - 1).GetComponent<LevelData>();
+                JsonUtility.FromJsonOverwrite(
+                    JsonUtility.ToJson(_levelsHolder.GetChild(_levelsHolder.childCount - 1).GetComponent<LevelData>()), _currentLevelData);
 
                 _currentLevelData.ArenaColor = _levelsHolder.GetChild((CurrentLevel-1) % _levelsHolder.childCount).GetComponent<LevelData>().ArenaColor;
 

@@ -64,7 +64,6 @@ namespace Assets.Game.Scripts.Gameplay
 
         private void WorkIt()
         {
-            shakeForce *= decay;   
             rotor1 = Mathf.Sin((Time.time - timeOfShake) * (200f * decay) * masterSpeed) * decay;
             rotor2 = Mathf.Sin((Time.time - timeOfShake) * (300f * decay) * masterSpeed) * decay;
             rotor3 = Mathf.Sin((Time.time - timeOfShake) * (220f * decay) * masterSpeed) * decay;
