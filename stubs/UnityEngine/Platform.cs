@@ -176,8 +176,7 @@ namespace UnityEngine
             }
 
             var asset = (T) Activator.CreateInstance(typeof(T), true);
-            JsonConvert.PopulateObject(File.ReadAllText(file), asset,
-                new JsonSerializerSettings { ContractResolver = new SerializedFieldsResolver() });
+            JsonUtility.FromJsonOverwrite(File.ReadAllText(file), asset);
             return asset;
         }
 
