@@ -26,7 +26,7 @@ public abstract class AnalyticsEventBase
 
     public string OS { get; set; }
 
-    public string ApplicationPlatrofm { get; set; }
+    public string ApplicationPlatform { get; set; }
 
     public abstract string EventName { get; }
 
@@ -53,7 +53,7 @@ public abstract class AnalyticsEventBase
 
             result.Add("OperatingSystem", OS);
 
-            result.Add("ApplicationPlatform", ApplicationPlatrofm);
+            result.Add("ApplicationPlatform", ApplicationPlatform);
 
             result.Add("Version", Version);
 

@@ -39,7 +39,7 @@ public class AnalyticsEventSender : MonoSingleton<AnalyticsEventSender>
             // out at once.
             if (Time.realtimeSinceStartup < 1f)
             {
-                StartCoroutine(SendSQSEventCorutine(SQSMessage));
+                StartCoroutine(SendSQSEventCoroutine(SQSMessage));
             }
             else
                 SQSExample.instance.SendMessageViaAnalytics(SQSMessage);
@@ -48,7 +48,7 @@ public class AnalyticsEventSender : MonoSingleton<AnalyticsEventSender>
             StartCoroutine(SendEventCoroutine(eventsURL, data));
     }
 
-    private IEnumerator SendSQSEventCorutine(string msg)
+    private IEnumerator SendSQSEventCoroutine(string msg)
     {
         yield return new WaitForSeconds(1.3f);
         SQSExample.instance.SendMessageViaAnalytics(msg);

@@ -226,7 +226,7 @@ public static class AnalyticsManager
         analyticsEvent.IP = _ip;
         analyticsEvent.GameID = _gameID;
         analyticsEvent.OS = _OS;
-        analyticsEvent.ApplicationPlatrofm = _applicationPlatform;
+        analyticsEvent.ApplicationPlatform = _applicationPlatform;
 
         analyticsEvent.JellyID = _jellyID;
         analyticsEvent.UDID = _UDID;

@@ -39,10 +39,10 @@ public class CarSkins : MonoSingleton<CarSkins>
         carMat.CopyPropertiesFromMaterial(_carMaterial);
         carMat.mainTexture = Skins[desiredSkin].Texture;
         // All renderers under the car, nested children included, share the one new material.
-        var rendereres = carTransform.GetComponentsInChildren<Renderer>();
-        foreach (var rendere in rendereres)
+        var renderers = carTransform.GetComponentsInChildren<Renderer>();
+        foreach (var carRenderer in renderers)
         {
-            rendere.material = carMat;
+            carRenderer.material = carMat;
         }
     }
 	// Update is called once per frame

@@ -84,7 +84,7 @@ public class UpgradesPanel : MonoBehaviour
     /// <summary>
     /// The arguments are unused, because the whole view is rebuilt from the manager.
     /// </summary>
-    void OnUpgradeBought(int arg1, UpgradeTypes arg2)
+    void OnUpgradeBought(int price, UpgradeTypes type)
     {
         RefreshUpgradesView();
     }

@@ -273,7 +273,7 @@ namespace Assets.Game.Scripts.Entities
         {
             for (int i = 0; i < amount; i++)
             {
-                var position = FindNonOverlapingPos();
+                var position = FindNonOverlappingPos();
 
                 if(position != Vector3.zero)
                 {                
@@ -283,7 +283,7 @@ namespace Assets.Game.Scripts.Entities
             }
         }
 
-        Vector3 FindNonOverlapingPos()
+        Vector3 FindNonOverlappingPos()
         {
             Turn[] turns = FindObjectsOfType<Turn>();
             Vector3 pos = Vector3.zero;
