@@ -173,9 +173,7 @@ public static class AnalyticsManager
     {
         // Session length is measured from here, in realtime seconds since startup.
         startTime = Time.realtimeSinceStartup;
-        var eventStart = new AnalyticsEventStartSession();
-
-        SendEvent(eventStart);
+        SendEvent(new AnalyticsEventStartSession());
     }
 
     /// <summary>

@@ -265,7 +265,7 @@ namespace Assets.Game.Scripts.Entities
                 {
                     if (tag != null)
                     {
-                        return hit.collider.CompareTag(tag) ? true : false;
+                        return hit.collider.CompareTag(tag);
                     }
 
                     return true;

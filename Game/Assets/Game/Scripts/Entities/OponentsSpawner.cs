@@ -285,17 +285,13 @@ namespace Assets.Game.Scripts.Entities
 
         Vector3 FindNonOverlappingPos()
         {
-            Turn[] turns = FindObjectsOfType<Turn>();
             Vector3 pos = Vector3.zero;
-            Ray ray = new Ray();
 
             int whileCount = 0;
             do
             {
                 pos = UnityEngine.Random.insideUnitSphere * Stage.StageSize;
                 pos.y = 0;
-                ray.origin = pos;
-                ray.direction = Vector3.one;
 
 
                 whileCount++;

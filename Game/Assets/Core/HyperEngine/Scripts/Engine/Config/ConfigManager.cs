@@ -26,7 +26,7 @@ namespace Assets.Core.HyperEngine.Scripts.Engine.Config
                 return;
             }
 
-            var engineConfig = Resources.Load<HyperEngineConfig>("Hyper Engine Config");
+            var engineConfig = Resources.Load<HyperEngineConfig>(HyperEngineConfig.Filename);
 
             if (engineConfig == null)
             {
